@@ -23,7 +23,7 @@ using System.Security.Authentication;
 
 namespace RennoDor
 {
-    public class RennoDorForm : Skin_Metro
+    public partial class RennoDorForm : Skin_Metro
     {
         public struct PicSize
         {
@@ -260,6 +260,12 @@ namespace RennoDor
         private SkinButton skinButtonClearAll;
 
         private SkinButton skinButtonClearSelected;
+
+        private TextBox textBoxWorksId;
+
+        private TextBox textBoxCustomizeSize;
+
+        private SkinButton btnWireframe;
 
         public RennoDorForm()
         {
@@ -1889,9 +1895,9 @@ namespace RennoDor
             {
                 Bitmap bitmap3 = new Bitmap(fileName);
                 BitmapWrapper bitmapWrapper = new BitmapWrapper(bitmap3);
-                for (int y = 1; y <= bitmap3.Height; y++)
+                for (int y = 0; y < bitmap3.Height; y++)
                 {
-                    for (int x = 1; x <= bitmap3.Width; x++)
+                    for (int x = 0; x < bitmap3.Width; x++)
                     {
                         Point p = new Point(x, y);
                         if (bitmapWrapper.GetPixel(p) == Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue))
@@ -3005,6 +3011,7 @@ namespace RennoDor
             buttonSubmitPrint.Text = Language.dicLanguage["button_text_print"];
             skinButtonClearAll.Text = Language.dicLanguage["button_text_clear_all_items"];
             skinButtonClearSelected.Text = Language.dicLanguage["button_text_clear_single_item"];
+            btnWireframe.Text = Language.dicLanguage["button_text_print_wireframe"];
             MessageList.Columns[0].Text = Language.dicLanguage["listview_log_time"];
             MessageList.Columns[1].Text = Language.dicLanguage["listview_log_info"];
             listViewQueueList.Columns[0].Text = Language.dicLanguage["listview_queue_picture"];
@@ -3455,6 +3462,9 @@ namespace RennoDor
             timerForInkInfo = new Timer(components);
             skinButtonClearAll = new SkinButton();
             skinButtonClearSelected = new SkinButton();
+            textBoxWorksId = new TextBox();
+            textBoxCustomizeSize = new TextBox();
+            btnWireframe = new SkinButton();
             contextMenuStripTaskMenu.SuspendLayout();
             contextMenuStripCleanLog.SuspendLayout();
             contextMenuStripOrderQueue.SuspendLayout();
@@ -3521,7 +3531,7 @@ namespace RennoDor
             MessageList.MultiSelect = false;
             MessageList.Name = "MessageList";
             MessageList.OwnerDraw = true;
-            MessageList.Size = new Size(360, 576);
+            MessageList.Size = new Size(360, 520);
             MessageList.TabIndex = 21;
             MessageList.TabStop = false;
             MessageList.UseCompatibleStateImageBehavior = false;
@@ -3896,10 +3906,42 @@ namespace RennoDor
             skinButtonClearSelected.Text = "清除选中的订单";
             skinButtonClearSelected.UseVisualStyleBackColor = false;
             skinButtonClearSelected.Click += skinButtonClearSelected_Click;
+            textBoxWorksId.Font = new Font("微软雅黑", 14.25f, FontStyle.Regular, GraphicsUnit.Point, 134);
+            textBoxWorksId.Location = new Point(901, 688);
+            textBoxWorksId.Name = "textBoxWorksId";
+            textBoxWorksId.Size = new Size(85, 33);
+            textBoxWorksId.TabIndex = 65;
+            textBoxCustomizeSize.Font = new Font("微软雅黑", 14.25f, FontStyle.Regular, GraphicsUnit.Point, 134);
+            textBoxCustomizeSize.Location = new Point(994, 688);
+            textBoxCustomizeSize.Name = "textBoxCustomizeSize";
+            textBoxCustomizeSize.Size = new Size(85, 33);
+            textBoxCustomizeSize.TabIndex = 66;
+            btnWireframe.BackColor = Color.Transparent;
+            btnWireframe.BaseColor = Color.Black;
+            btnWireframe.BorderColor = Color.Black;
+            btnWireframe.ControlState = CCWin.SkinClass.ControlState.Normal;
+            btnWireframe.DownBack = null;
+            btnWireframe.DownBaseColor = Color.Black;
+            btnWireframe.ForeColor = Color.White;
+            btnWireframe.Location = new Point(1087, 682);
+            btnWireframe.MouseBack = null;
+            btnWireframe.MouseBaseColor = Color.Black;
+            btnWireframe.Name = "btnWireframe";
+            btnWireframe.NormlBack = null;
+            btnWireframe.Radius = 5;
+            btnWireframe.RoundStyle = CCWin.SkinClass.RoundStyle.All;
+            btnWireframe.Size = new Size(174, 45);
+            btnWireframe.TabIndex = 67;
+            btnWireframe.Text = "打印线框图";
+            btnWireframe.UseVisualStyleBackColor = false;
+            btnWireframe.Click += btnWireframe_Click;
             AutoScaleDimensions = new SizeF(6f, 12f);
             AutoScaleMode = AutoScaleMode.Font;
             BackColor = Color.FromArgb(83, 83, 83);
             ClientSize = new Size(1279, 759);
+            Controls.Add(btnWireframe);
+            Controls.Add(textBoxCustomizeSize);
+            Controls.Add(textBoxWorksId);
             Controls.Add(skinButtonClearSelected);
             Controls.Add(skinButtonClearAll);
             Controls.Add(panelEdition);
