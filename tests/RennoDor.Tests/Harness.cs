@@ -121,12 +121,12 @@ namespace RennoDor.Tests
         public static void Wait(int milliseconds) => Pump(() => false, milliseconds);
 
         /// <summary>Once a form of type T is shown (a modal dialog too), runs the action on it.</summary>
-        public static void WhenShown<T>(Action<T> action) where T : Form
+        public static void WhenShown<T>(Action<T> action, Func<T, bool> which = null) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (which == null || which(f)));
                 if (form == null) return;
                 timer.Stop();
                 action(form);
@@ -187,5 +187,49 @@ namespace RennoDor.Tests
             string.Join("\n", Priv.Get<ListView>(form, "MessageList").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 
         public static bool PrintButtonEnabled(RennoDorForm form) => Priv.Get<Button>(form, "buttonSubmitPrint").Enabled;
+    }
+}
+
+namespace RennoDor.Tests
+{
+    /// <summary>The real RennoDor.exe, started under Mono in a folder of its own.</summary>
+    public static class Exe
+    {
+        public static string Folder(bool withLock)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rennodor-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "languages"));
+            Directory.CreateDirectory(Path.Combine(dir, "data"));
+            foreach (string file in Directory.GetFiles(Env.Dir).Where(f => f.EndsWith(".dll") || f.Contains("RennoDor.exe")))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            if (withLock)
+            {
+                File.WriteAllText(Path.Combine(dir, "data/AutoUpdater20221227.lock"), "1");
+                foreach (string file in Directory.GetFiles(Path.Combine(Env.Dir, "languages")))
+                {
+                    File.Copy(file, Path.Combine(dir, "languages", Path.GetFileName(file)));
+                }
+            }
+            return dir;
+        }
+
+        public static Process Run(string dir, string program = "RennoDor.exe", string args = "")
+        {
+            return Process.Start(new ProcessStartInfo("mono", program + " " + args) { WorkingDirectory = dir, UseShellExecute = false });
+        }
+
+        public static bool Until(Func<bool> condition, int milliseconds = 30000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < milliseconds) Thread.Sleep(200);
+            return condition();
+        }
+
+        public static void Kill(Process process)
+        {
+            if (!process.HasExited) process.Kill();
+        }
     }
 }
