@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds everything, starts the stand-ins and runs each test in a process of its own under Xvfb
-# (the forms keep static state), then prints "N passed, N failed".
+# (the forms keep static state), then prints "N passed, N failed". An argument keeps only the
+# tests whose names contain it.
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
@@ -8,7 +9,7 @@ project=tests/RennoDor.Tests
 dotnet build "$project" -nologo -v q || exit 1
 bash stubs/standins.sh start "$project/bin/Debug/net48" || exit 1
 trap 'bash stubs/standins.sh stop' EXIT
-names=$(dotnet test "$project" --no-build --list-tests 2>/dev/null | sed -n 's/^    \(RennoDor\.Tests\.[^ (]*\).*/\1/p' | sort -u)
+names=$(dotnet test "$project" --no-build --list-tests 2>/dev/null | sed -n 's/^    \(RennoDor\.Tests\.[^ (]*\).*/\1/p' | sort -u | grep -F -- "${1:-.}")
 passed=0; failed=0
 for name in $names; do
   if xvfb-run -a dotnet test "$project" --no-build --filter "FullyQualifiedName=$name" > /tmp/rennodor-test.log 2>&1; then
