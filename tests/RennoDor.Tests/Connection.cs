@@ -1,0 +1,70 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using CCWin.SkinControl;
+using Xunit;
+
+namespace RennoDor.Tests
+{
+    public class Connection
+    {
+        public Connection() => Env.Init();
+
+        [Fact]
+        public void UnacknowledgedMessagesAreResent_PingIsSent_AndALostConnectionIsReopened()
+        {
+            RennoDorForm form = Terminal.Start();
+            StandIns.Post("ws", new { ack = false });
+            StandIns.Push("prePrint", new { order_id = "O1" });
+            Assert.True(UI.Pump(() => StandIns.Sent("prePrint").Count == 1));
+            UI.Wait(4500);
+            Priv.Call(form, "ReSendTimerTick", null, null);
+            Assert.True(UI.Pump(() => StandIns.Sent("prePrint").Count == 2));
+            Assert.Equal((string)StandIns.Sent("prePrint")[0]["data"]["msg_id"], (string)StandIns.Sent("prePrint")[1]["data"]["msg_id"]);
+
+            StandIns.Push("receivedMessage", new { msg_id = (string)StandIns.Sent("prePrint")[0]["data"]["msg_id"] });
+            UI.Wait(500);
+            Priv.Call(form, "ReSendTimerTick", null, null);
+            Priv.Call(form, "PingTimerTick", null, null);
+            Assert.True(UI.Pump(() => StandIns.Sent("ping").Any()));
+            Assert.Equal(2, StandIns.Sent("prePrint").Count);
+            Assert.Equal(Env.MachineCode, (string)StandIns.Sent("ping")[0]["data"]["machine_id"]);
+
+            StandIns.Post("ws/drop", new { });
+            Assert.True(UI.Pump(() => Priv.Get<SkinButton>(form, "skinButtonServerStatus").BaseColor == Color.Red));
+            Priv.Call(form, "WebsockectStatusTick", null, null);
+            Assert.True(UI.Pump(() => StandIns.Sent("recoveryPrint").Count == 2));
+            Assert.Equal(Color.Green, Priv.Get<SkinButton>(form, "skinButtonServerStatus").BaseColor);
+        }
+
+        [Fact]
+        public void UpdateQueue_RelistsOrdersWithThumbnails_NoPackageShowsError_ClearHeadCleansThenReports()
+        {
+            RennoDorForm form = Terminal.Start();
+            StandIns.Push("updateQueue", new[] { Orders.Print("507", "http://img.printshop.example/works/later.png").ToObject<System.Collections.Generic.Dictionary<string, object>>() }
+                .Select(o => { o["id"] = "507"; o["works_image"] = o["image"]; o["copies"] = "1"; o["printed_copies"] = "0"; o["status"] = "0"; o["goods_name"] = "杯子"; o["goods_specs"] = "大"; o["create_time"] = "2026-12-02 08:00:00"; return o; }));
+            Assert.True(UI.Pump(() => Terminal.Queue(form).Items.Count == 1));
+            Assert.Equal("507", Terminal.Queue(form).Items[0].SubItems[1].Text);
+            Assert.True(Priv.Get<System.Windows.Forms.ImageList>(form, "imageList").Images.ContainsKey("507"));
+            Assert.True(File.Exists("C:/printer/images/later.png"));
+
+            string error = null;
+            UI.WhenShown<Error>(dialog => { error = UI.Texts(dialog); dialog.Close(); });
+            StandIns.Push("noPackage", new { });
+            Assert.True(UI.Pump(() => error != null));
+            Assert.Contains(Language.dicLanguage["msg_content_no_package"], error);
+
+            StandIns.Push("clearHead", new { HEAD_CLEAN = "1" });
+            Assert.True(UI.Pump(() => !Terminal.PrintButtonEnabled(form)));
+            Assert.Equal("1", (string)StandIns.State()["printer"]["settings"].Last()["HEAD_CLEAN"]);
+            Priv.Call(form, "timerClearHead_Tick", null, null);
+            Assert.False(Terminal.PrintButtonEnabled(form));
+            UI.Wait(200);
+            Priv.Call(form, "timerClearHead_Tick", null, null);
+            Priv.Call(form, "timerClearHead_Tick", null, null);
+            Assert.True(Terminal.PrintButtonEnabled(form));
+            Assert.True(UI.Pump(() => StandIns.Sent("clearHead").Any()));
+            Assert.Equal("0", (string)StandIns.Sent("clearHead")[0]["data"]["status"]);
+        }
+    }
+}
