@@ -90,8 +90,10 @@ class VirtualPrinter:
 printer = VirtualPrinter()
 
 
-class Board1Handler(BaseHTTPRequestHandler):
-    """Mainboard 1: form-encoded KEY=VALUE answers."""
+class BoardHandler(BaseHTTPRequestHandler):
+    """Both mainboards take form-encoded requests; each subclass answers and encodes its own way."""
+    board = ""
+    content_type = ""
 
     def log_message(self, *args):
         pass
@@ -102,14 +104,20 @@ class Board1Handler(BaseHTTPRequestHandler):
         if printer.down:
             return self.send_error(503)
         with lock:
-            printer.requests.append(dict(req, board="1"))
-            answer = self.answer(req)
-        data = urllib.parse.urlencode(answer).encode("utf-8")
+            printer.requests.append(dict(req, board=self.board))
+            data = self.encode(self.answer(req)).encode("utf-8")
         self.send_response(200)
-        self.send_header("Content-Type", "application/x-www-form-urlencoded")
+        self.send_header("Content-Type", self.content_type)
         self.send_header("Content-Length", str(len(data)))
         self.end_headers()
         self.wfile.write(data)
+
+
+class Board1Handler(BoardHandler):
+    """Mainboard 1: form-encoded KEY=VALUE answers."""
+    board = "1"
+    content_type = "application/x-www-form-urlencoded"
+    encode = staticmethod(urllib.parse.urlencode)
 
     def answer(self, req):
         p = printer
@@ -138,26 +146,14 @@ class Board1Handler(BaseHTTPRequestHandler):
         return {"ERR_CODE": "99", "DESC": "unknown command"}
 
 
-class Board2Handler(BaseHTTPRequestHandler):
+class Board2Handler(BoardHandler):
     """Mainboard 2: JSON answers, lower-case keys."""
+    board = "2"
+    content_type = "application/json"
 
-    def log_message(self, *args):
-        pass
-
-    def do_POST(self):
-        body = self.rfile.read(int(self.headers.get("Content-Length", 0))).decode("utf-8")
-        req = dict(urllib.parse.parse_qsl(body, keep_blank_values=True))
-        if printer.down:
-            return self.send_error(503)
-        with lock:
-            printer.requests.append(dict(req, board="2"))
-            answer = self.answer(req)
-        data = json.dumps(answer, ensure_ascii=False).encode("utf-8")
-        self.send_response(200)
-        self.send_header("Content-Type", "application/json")
-        self.send_header("Content-Length", str(len(data)))
-        self.end_headers()
-        self.wfile.write(data)
+    @staticmethod
+    def encode(answer):
+        return json.dumps(answer, ensure_ascii=False)
 
     def answer(self, req):
         p = printer

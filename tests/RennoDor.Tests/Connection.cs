@@ -41,8 +41,13 @@ namespace RennoDor.Tests
         public void UpdateQueue_RelistsOrdersWithThumbnails_NoPackageShowsError_ClearHeadCleansThenReports()
         {
             RennoDorForm form = Terminal.Start();
-            StandIns.Push("updateQueue", new[] { Orders.Print("507", "http://img.printshop.example/works/later.png").ToObject<System.Collections.Generic.Dictionary<string, object>>() }
-                .Select(o => { o["id"] = "507"; o["works_image"] = o["image"]; o["copies"] = "1"; o["printed_copies"] = "0"; o["status"] = "0"; o["goods_name"] = "杯子"; o["goods_specs"] = "大"; o["create_time"] = "2026-12-02 08:00:00"; return o; }));
+            var order = new
+            {
+                id = "507", order_id = "O507", works_id = "9507", works_image = "http://img.printshop.example/works/later.png", copies = "1",
+                printed_copies = "0", customize_size_id = "0", status = "0", goods_name = "杯子", goods_specs = "大",
+                print_width = "70", print_height = "150", create_time = "2026-12-02 08:00:00"
+            };
+            StandIns.Push("updateQueue", new[] { order });
             Assert.True(UI.Pump(() => Terminal.Queue(form).Items.Count == 1));
             Assert.Equal("507", Terminal.Queue(form).Items[0].SubItems[1].Text);
             Assert.True(Priv.Get<System.Windows.Forms.ImageList>(form, "imageList").Images.ContainsKey("507"));
