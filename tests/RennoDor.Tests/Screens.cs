@@ -70,6 +70,27 @@ namespace RennoDor.Tests
         }
 
         [Fact]
+        public void EveryFormBindsItsTextsInEachLanguage()
+        {
+            RennoDorForm form = Terminal.Start();
+            using (var grid = new System.Drawing.Bitmap(30, 40))
+            {
+                grid.Save("C:/printer/images/wireframe_0.tif", System.Drawing.Imaging.ImageFormat.Tiff);
+            }
+            foreach (string code in new[] { "zh-cn", "zh-tw", "en-us" })
+            {
+                form.ChangeTextVal(code);
+                Assert.Equal(Language.dicLanguage["button_text_print"], Priv.Get<Button>(form, "buttonSubmitPrint").Text);
+                foreach (Form dialog in new Form[] { new Login(), new ShowMinCode(), new Wireframe(), new Error(), new Success(), new Confirm(), new Helper(), new ChangeLanguage(), new SurePrint() })
+                {
+                    dialog.Show();
+                    Assert.Contains(dialog.Text, Language.dicLanguage.Values);
+                    dialog.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void MachineCodeClick_ShowsBothQrCodes()
         {
             RennoDorForm form = Terminal.Start();
