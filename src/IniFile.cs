@@ -47,31 +47,24 @@ namespace RennoDor
                 if (text.StartsWith("[") && text.EndsWith("]"))
                 {
                     current = text.Substring(1, text.Length - 2).Trim();
-                    if (current == section)
-                    {
-                        insertAt = i + 1;
-                    }
                 }
                 else if (current == section && KeyOf(text) == key)
                 {
                     lines[i] = key + "=" + value;
-                    insertAt = -2;
-                    break;
+                    File.WriteAllLines(path, lines, new UTF8Encoding(false));
+                    return;
                 }
-                else if (current == section && text != "")
+                if (current == section && text != "")
                 {
                     insertAt = i + 1;
                 }
             }
-            if (insertAt == -1)
+            if (insertAt < 0)
             {
                 lines.Add("[" + section + "]");
-                lines.Add(key + "=" + value);
+                insertAt = lines.Count;
             }
-            else if (insertAt >= 0)
-            {
-                lines.Insert(insertAt, key + "=" + value);
-            }
+            lines.Insert(insertAt, key + "=" + value);
             File.WriteAllLines(path, lines, new UTF8Encoding(false));
         }
 

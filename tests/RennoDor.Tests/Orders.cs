@@ -12,7 +12,7 @@ namespace RennoDor.Tests
     {
         public Orders() => Env.Init();
 
-        public static JObject Print(string queueId, string image, object extra = null)
+        static JObject Print(string queueId, string image, object extra = null)
         {
             var data = JObject.FromObject(new
             {
