@@ -8,9 +8,11 @@ export MONO_IOMAP=all
 project=tests/RennoDor.Tests
 dotnet build "$project" -nologo -v q || exit 1
 bash stubs/standins.sh start "$project/bin/Debug/net48" || exit 1
-Xvfb :97 -screen 0 1400x900x24 -nolisten tcp > /dev/null 2>&1 &
+display=97
+while [ -e "/tmp/.X$display-lock" ]; do display=$((display + 1)); done
+Xvfb ":$display" -screen 0 1400x900x24 -nolisten tcp > /dev/null 2>&1 &
 xvfb=$!
-export DISPLAY=:97
+export DISPLAY=":$display"
 trap 'kill $xvfb; bash stubs/standins.sh stop' EXIT
 sleep 1
 names=$(dotnet test "$project" --no-build --list-tests 2>/dev/null | sed -n 's/^    \(RennoDor\.Tests\.[^ (]*\).*/\1/p' | sort -u | grep -F -- "${1:-.}")

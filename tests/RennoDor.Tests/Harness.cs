@@ -188,10 +188,7 @@ namespace RennoDor.Tests
 
         public static bool PrintButtonEnabled(RennoDorForm form) => Priv.Get<Button>(form, "buttonSubmitPrint").Enabled;
     }
-}
 
-namespace RennoDor.Tests
-{
     /// <summary>The real RennoDor.exe, started under Mono in a folder of its own.</summary>
     public static class Exe
     {
