@@ -34,6 +34,7 @@ certificates() {
 
 start() {
   stop
+  [ -z "$(tail -c 1 /etc/hosts)" ] || echo >> /etc/hosts
   for h in $hosts; do
     grep -qE "^127\.0\.0\.1[[:space:]]+$h\$" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts
   done

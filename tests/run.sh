@@ -8,16 +8,21 @@ export MONO_IOMAP=all
 project=tests/RennoDor.Tests
 dotnet build "$project" -nologo -v q || exit 1
 bash stubs/standins.sh start "$project/bin/Debug/net48" || exit 1
-display=97
-while [ -e "/tmp/.X$display-lock" ]; do display=$((display + 1)); done
-Xvfb ":$display" -screen 0 1400x900x24 -nolisten tcp > /dev/null 2>&1 &
+# Xvfb writes the free display it took once it is ready; -noreset: no reset, refusing clients, after each test.
+shown=/tmp/rennodor-xvfb.display
+Xvfb -displayfd 3 -noreset -screen 0 1400x900x24 -nolisten tcp 3> "$shown" > /dev/null 2>&1 &
 xvfb=$!
-export DISPLAY=":$display"
-trap 'kill $xvfb; bash stubs/standins.sh stop' EXIT
-sleep 1
+trap 'kill $xvfb 2>/dev/null; bash stubs/standins.sh stop' EXIT
+for _ in $(seq 300); do
+  if [ -s "$shown" ] || ! kill -0 $xvfb 2>/dev/null; then break; fi
+  sleep 0.1
+done
+[ -s "$shown" ] || { echo "Xvfb did not start"; exit 1; }
+export DISPLAY=":$(cat "$shown")"
 names=$(dotnet test "$project" --no-build --list-tests 2>/dev/null | sed -n 's/^    \(RennoDor\.Tests\.[^ (]*\).*/\1/p' | sort -u | grep -F -- "${1:-.}")
 passed=0; failed=0
 for name in $names; do
+  kill -0 $xvfb 2>/dev/null || { echo "Xvfb has died"; exit 1; }
   if dotnet test "$project" --no-build --filter "FullyQualifiedName=$name" > /tmp/rennodor-test.log 2>&1; then
     passed=$((passed + 1)); echo "PASS $name"
   else

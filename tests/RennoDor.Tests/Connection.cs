@@ -16,19 +16,18 @@ namespace RennoDor.Tests
             RennoDorForm form = Terminal.Start();
             StandIns.Post("ws", new { ack = false });
             StandIns.Push("prePrint", new { order_id = "O1" });
-            Assert.True(UI.Pump(() => StandIns.Sent("prePrint").Count == 1));
+            StandIns.Sent("prePrint", 1);
             UI.Wait(4500);
             Priv.Call(form, "ReSendTimerTick", null, null);
-            Assert.True(UI.Pump(() => StandIns.Sent("prePrint").Count == 2));
-            Assert.Equal((string)StandIns.Sent("prePrint")[0]["data"]["msg_id"], (string)StandIns.Sent("prePrint")[1]["data"]["msg_id"]);
+            var resent = StandIns.Sent("prePrint", 2);
+            Assert.Equal((string)resent[0]["data"]["msg_id"], (string)resent[1]["data"]["msg_id"]);
 
-            StandIns.Push("receivedMessage", new { msg_id = (string)StandIns.Sent("prePrint")[0]["data"]["msg_id"] });
-            UI.Wait(500);
+            StandIns.Push("receivedMessage", new { msg_id = (string)resent[0]["data"]["msg_id"] });
+            Assert.True(UI.Pump(() => Terminal.Unacknowledged() == 0));
             Priv.Call(form, "ReSendTimerTick", null, null);
             Priv.Call(form, "PingTimerTick", null, null);
-            Assert.True(UI.Pump(() => StandIns.Sent("ping").Any()));
+            Assert.Equal(Env.MachineCode, (string)StandIns.Sent("ping", 1)[0]["data"]["machine_id"]);
             Assert.Equal(2, StandIns.Sent("prePrint").Count);
-            Assert.Equal(Env.MachineCode, (string)StandIns.Sent("ping")[0]["data"]["machine_id"]);
 
             StandIns.Post("ws/drop", new { });
             Assert.True(UI.Pump(() => Priv.Get<SkinButton>(form, "skinButtonServerStatus").BaseColor == Color.Red));
@@ -61,15 +60,14 @@ namespace RennoDor.Tests
 
             StandIns.Push("clearHead", new { HEAD_CLEAN = "1" });
             Assert.True(UI.Pump(() => !Terminal.PrintButtonEnabled(form)));
+            Priv.Get<System.Windows.Forms.Timer>(form, "timerClearHead").Stop();
             Assert.Equal("1", (string)StandIns.State()["printer"]["settings"].Last()["HEAD_CLEAN"]);
             Priv.Call(form, "timerClearHead_Tick", null, null);
             Assert.False(Terminal.PrintButtonEnabled(form));
-            UI.Wait(200);
             Priv.Call(form, "timerClearHead_Tick", null, null);
             Priv.Call(form, "timerClearHead_Tick", null, null);
             Assert.True(Terminal.PrintButtonEnabled(form));
-            Assert.True(UI.Pump(() => StandIns.Sent("clearHead").Any()));
-            Assert.Equal("0", (string)StandIns.Sent("clearHead")[0]["data"]["status"]);
+            Assert.Equal("0", (string)StandIns.Sent("clearHead", 1)[0]["data"]["status"]);
         }
     }
 }

@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using Xunit;
 
 namespace RennoDor.Tests
 {
@@ -63,6 +64,13 @@ namespace RennoDor.Tests
         /// <summary>Every message of that event the terminal sent to the order server.</summary>
         public static List<JObject> Sent(string eventName) =>
             State()["ws"]["received"].Cast<JObject>().Where(m => (string)m["event"] == eventName).ToList();
+
+        /// <summary>The same, once count of them have arrived (sends are asynchronous).</summary>
+        public static List<JObject> Sent(string eventName, int count)
+        {
+            Assert.True(UI.Pump(() => Sent(eventName).Count >= count));
+            return Sent(eventName);
+        }
 
         public static JArray Jobs() => (JArray)State()["printer"]["jobs"];
     }
@@ -152,7 +160,7 @@ namespace RennoDor.Tests
             StandIns.Post("backend", new { pcinit_down = true });
             var form = new RennoDorForm();
             form.Show();
-            UI.Pump(() => Priv.Get<System.Windows.Forms.Timer>(form, "timerInitial").Enabled);
+            Assert.True(UI.Pump(() => Priv.Get<System.Windows.Forms.Timer>(form, "timerInitial").Enabled));
             Priv.Get<System.Windows.Forms.Timer>(form, "timerInitial").Stop();
             StandIns.Post("backend", new { pcinit_down = false });
             // What a passing check leaves behind from the stand-in's pcInit answer.
@@ -170,8 +178,10 @@ namespace RennoDor.Tests
             Priv.Set(typeof(RennoDorForm), "isInitial", true);
             // What timerInitial_Tick then does.
             Priv.Call(form, "StartService");
+            // Resend, ping and reconnect would add to the tests' counts: tests tick them by hand.
+            foreach (string timer in new[] { "ReSendTimer", "PingTimer", "WebsockectStatus" }) Priv.Get<System.Windows.Forms.Timer>(form, timer).Stop();
             Priv.Call(form, "BindLanguage");
-            UI.Pump(() => Queue(form).Items.Count > 0);
+            Assert.True(UI.Pump(() => Queue(form).Items.Count > 0 && StandIns.Sent("recoveryPrint").Any() && Unacknowledged() == 0));
             return form;
         }
 
@@ -180,8 +190,10 @@ namespace RennoDor.Tests
         public static void Select(RennoDorForm form, int index)
         {
             Queue(form).Items[index].Selected = true;
-            UI.Pump(() => Priv.Get<int>(form, "selectQueueIndex") == index, 3000);
+            Assert.True(UI.Pump(() => Priv.Get<int>(form, "selectQueueIndex") == index));
         }
+
+        public static int Unacknowledged() => Priv.Get<Dictionary<string, string>>(typeof(RennoDorForm), "messages").Count;
 
         public static string Log(RennoDorForm form) =>
             string.Join("\n", Priv.Get<ListView>(form, "MessageList").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));

@@ -27,7 +27,7 @@ namespace RennoDor.Tests
         {
             int before = StandIns.Jobs().Count;
             StandIns.Push("print", data);
-            UI.Pump(() => StandIns.Jobs().Count > before);
+            Assert.True(UI.Pump(() => StandIns.Jobs().Count > before));
             return (JObject)StandIns.Jobs().Last();
         }
 
@@ -40,7 +40,8 @@ namespace RennoDor.Tests
             StandIns.Push("prePrint", new { order_id = "O9" });
             StandIns.Push("outputMaterial", new { order_queue_id = "Q9" });
             StandIns.Push("takedGoods", new { order_id = "O8" });
-            UI.Pump(() => Terminal.Log(form).Contains("O8"));
+            // prePrint is the terminal's last answer.
+            Assert.True(UI.Pump(() => Terminal.Log(form).Contains("O8") && StandIns.Sent("prePrint").Any()));
 
             Assert.Equal("s1", (string)StandIns.Sent("receivedMessage").Single()["data"]["serv_msg_id"]);
             Assert.Equal("77", (string)StandIns.Sent("download").Single()["data"]["works_id"]);
@@ -61,8 +62,7 @@ namespace RennoDor.Tests
             Assert.Equal(new[] { "70", "150" }, new[] { (string)job["width"], (string)job["height"] });
             var settings = StandIns.State()["printer"]["settings"];
             Assert.Equal(new[] { "00", "01" }, settings.Select(s => (string)s["SC_TYPE"]));
-            Assert.True(UI.Pump(() => StandIns.Sent("printing").Any()));
-            Assert.Equal("501", (string)StandIns.Sent("printing").Single()["data"]["order_queue_id"]);
+            Assert.Equal("501", (string)StandIns.Sent("printing", 1).Single()["data"]["order_queue_id"]);
         }
 
         [Fact]
@@ -107,7 +107,7 @@ namespace RennoDor.Tests
                 StandIns.Push("print", Print("501", "http://img.printshop.example/works/works_9001.png"));
                 Assert.True(UI.Pump(() => Terminal.PrintButtonEnabled(form)));
             }
-            Assert.Equal(new[] { "其他任务正在打印", "卡纸" }, StandIns.Sent("sysMsg").Select(m => (string)m["data"]["msg"]));
+            Assert.Equal(new[] { "其他任务正在打印", "卡纸" }, StandIns.Sent("sysMsg", 2).Select(m => (string)m["data"]["msg"]));
             Assert.Empty(StandIns.Jobs());
         }
     }

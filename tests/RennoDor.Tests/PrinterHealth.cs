@@ -24,8 +24,7 @@ namespace RennoDor.Tests
             Priv.Call(form, "CheckPrinterTimerTick", null, null);
             Assert.Equal(Color.Red, Light(form));
             Assert.Equal("1", new IniFile("data/config.ini").readIni("TASKINFO", "error"));
-            Assert.True(UI.Pump(() => StandIns.Sent("error").Any()));
-            Assert.Contains("缺墨", (string)StandIns.Sent("error").Single()["data"]["msg"]);
+            Assert.Contains("缺墨", (string)StandIns.Sent("error", 1).Single()["data"]["msg"]);
 
             StandIns.Post("printer", new { errors = new string[0][] });
             Priv.Call(form, "CheckPrinterTimerTick", null, null);
@@ -68,7 +67,7 @@ namespace RennoDor.Tests
             for (int i = 0; i < 6; i++) Priv.Call(form, "timerCheckCleanTimes_Tick", null, null);
             Assert.True(UI.Pump(() => StandIns.Sent("prePrint").Count == 8));
             Assert.Contains("01", (string)StandIns.Sent("sysMsg").Single()["data"]["msg"]);
-            Assert.Contains("06", (string)StandIns.Sent("error").Single()["data"]["msg"]);
+            Assert.Contains("06", (string)StandIns.Sent("error", 1).Single()["data"]["msg"]);
         }
 
         [Fact]

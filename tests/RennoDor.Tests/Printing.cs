@@ -14,7 +14,7 @@ namespace RennoDor.Tests
             RennoDorForm form = Terminal.Start(supportCopy: "1");
             string error = null;
             Terminal.Queue(form).Items[0].Selected = false;
-            UI.Pump(() => Priv.Get<int>(form, "selectQueueIndex") == -1);
+            Assert.True(UI.Pump(() => Priv.Get<int>(form, "selectQueueIndex") == -1));
             UI.WhenShown<Error>(dialog => { error = UI.Texts(dialog); dialog.Close(); });
             Priv.Click(form, "buttonSubmitPrint");
             Assert.Contains(Language.dicLanguage["msg_content_unselect_order"], error);
@@ -37,7 +37,7 @@ namespace RennoDor.Tests
             Assert.Contains("|70 X 150(mm)", shown);
             Assert.EndsWith("|2", shown);
             Assert.False(Terminal.PrintButtonEnabled(form));
-            var sent = StandIns.Sent("inputedGoods").Single()["data"];
+            var sent = StandIns.Sent("inputedGoods", 1).Single()["data"];
             Assert.Equal(new[] { "502", "3" }, new[] { (string)sent["order_queue_id"], (string)sent["copies"] });
             Assert.True(UI.Pump(() => StandIns.Jobs().Count == 1));
             Assert.Equal(@"C:\printer\images\works_9002_9002.tif", (string)StandIns.Jobs()[0]["file"]);
@@ -57,7 +57,7 @@ namespace RennoDor.Tests
             Assert.True(UI.Pump(() => success != null, 30000));
             Assert.Equal(2, StandIns.Jobs().Count);
             Assert.Contains(Language.dicLanguage["msg_content_print_success"], success);
-            Assert.Equal("502", (string)StandIns.Sent("finish").Single()["data"]["order_queue_id"]);
+            Assert.Equal("502", (string)StandIns.Sent("finish", 1).Single()["data"]["order_queue_id"]);
             Assert.Equal("11次", Priv.Get<Label>(form, "labelUsed").Text);
             Assert.Equal("89次", Priv.Get<Label>(form, "labelRemain").Text);
             Assert.True(UI.Pump(() => !Application.OpenForms.OfType<Success>().Any(f => f.Visible), 15000));

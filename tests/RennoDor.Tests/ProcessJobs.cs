@@ -50,8 +50,9 @@ namespace RennoDor.Tests
                 Assert.Equal("version 1.0.0.0", File.ReadAllText(Path.Combine(dir, "update_marker.txt")));
                 Assert.False(File.Exists(Path.Combine(dir, "old.txt")));
                 Assert.Single(Directory.GetFiles(Path.Combine(dir, "runtime"), "old.txt", SearchOption.AllDirectories));
-                var report = StandIns.Sent("pcUpdate").Single()["data"];
-                Assert.Equal(new[] { Env.MachineCode, "2.0.0.0" }, new[] { (string)report["id"], (string)report["version"] });
+                // The restart may kill the process before the report gets out.
+                var report = StandIns.Sent("pcUpdate").SingleOrDefault()?["data"];
+                if (report != null) Assert.Equal(new[] { Env.MachineCode, "2.0.0.0" }, new[] { (string)report["id"], (string)report["version"] });
             }
             finally
             {

@@ -21,17 +21,17 @@ namespace RennoDor.Tests
 
             UI.WhenShown<Confirm>(dialog => Priv.Click(dialog, "buttonSure"));
             Priv.Click(form, "skinButtonClearSelected");
-            var single = StandIns.Sent("cancelQueue").Single()["data"];
+            var single = StandIns.Sent("cancelQueue", 1).Single()["data"];
             Assert.Equal(new[] { "single", "501", "1" }, new[] { (string)single["cancelType"], (string)single["order_queue_id"], (string)single["isPrinting"] });
-            Assert.True(UI.Pump(() => Terminal.Queue(form).Items.Count == 1));
+            Assert.True(UI.Pump(() => Priv.Get<System.Data.DataTable>(form, "orderQueueTable").Rows.Count == 1));
 
             Terminal.Select(form, 0);
             Priv.Get<ToolStripMenuItem>(form, "toolStripMenuItemCancelSingle").PerformClick();
-            Assert.Equal("502", (string)StandIns.Sent("cancelQueue")[1]["data"]["order_queue_id"]);
+            Assert.Equal("502", (string)StandIns.Sent("cancelQueue", 2)[1]["data"]["order_queue_id"]);
 
             UI.WhenShown<Confirm>(dialog => Priv.Click(dialog, "buttonSure"));
             Priv.Click(form, "skinButtonClearAll");
-            Assert.Equal("batch", (string)StandIns.Sent("cancelQueue")[2]["data"]["cancelType"]);
+            Assert.Equal("batch", (string)StandIns.Sent("cancelQueue", 3)[2]["data"]["cancelType"]);
             Assert.Empty(Terminal.Queue(form).Items);
         }
 
