@@ -8,7 +8,7 @@ export MONO_IOMAP=all
 project=tests/RennoDor.Tests
 dotnet build "$project" -nologo -v q || exit 1
 bash stubs/standins.sh start "$project/bin/Debug/net48" || exit 1
-# Xvfb writes the free display it took once it is ready; -noreset: no reset, refusing clients, after each test.
+# -displayfd: Xvfb names a free display once ready; -noreset: else it resets, refusing clients, as each test ends.
 shown=/tmp/rennodor-xvfb.display
 Xvfb -displayfd 3 -noreset -screen 0 1400x900x24 -nolisten tcp 3> "$shown" > /dev/null 2>&1 &
 xvfb=$!
