@@ -50,11 +50,20 @@ namespace RennoDor
             if (wireframeForm == null)
             {
                 wireframeForm = new Wireframe();
-                // int.Parse throws on empty or non-numeric input before the form is shown.
-                wireframeForm.worksId = int.Parse(textBoxWorksId.Text);
-                wireframeForm.customizeSizeId = int.Parse(textBoxCustomizeSize.Text);
-                wireframeForm.ShowDialog();
-                wireframeForm = null;
+                try
+                {
+                    // int.Parse throws on empty or non-numeric input before the form is shown.
+                    wireframeForm.worksId = int.Parse(textBoxWorksId.Text);
+                    wireframeForm.customizeSizeId = int.Parse(textBoxCustomizeSize.Text);
+                    wireframeForm.ShowDialog();
+                }
+                catch (FormatException)
+                {
+                }
+                finally
+                {
+                    wireframeForm = null;
+                }
             }
         }
     }

@@ -120,6 +120,8 @@ namespace RennoDor
 
         private static int globalUsedApplets = 0;
 
+        private static string globalCustomizeSizeId = "0";
+
         private static int copies = 1;
 
         private static int printedCopies = 0;
@@ -406,6 +408,10 @@ namespace RennoDor
                     }
                     RennoDorForm.isInitial = true;
                 }
+                else
+                {
+                    timerInitial.Start();
+                }
             }
             else
             {
@@ -491,7 +497,7 @@ namespace RennoDor
             {
                 JObject res = JObject.Parse(e.Message);
                 JObject reply = new JObject();
-                if (res["data"].GetType().ToString() != "Newtonsoft.Json.Linq.JArray" && ((JObject)res["data"]).Property("serv_msg_id") != null)
+                if (res["data"] is JObject && ((JObject)res["data"]).Property("serv_msg_id") != null)
                 {
                     reply["serv_msg_id"] = res["data"]["serv_msg_id"].ToString();
                     SendMsg("receivedMessage", reply);
@@ -501,10 +507,11 @@ namespace RennoDor
                 string msgInfo = "";
                 string downloadPic = "";
                 string softwareVersion;
+                bool downloaded;
                 switch (res["event"].ToString())
                 {
                     case "receivedMessage":
-                        messages.Remove(res["data"]["msg_id"].ToString());
+                        lock (messages) messages.Remove(res["data"]["msg_id"].ToString());
                         break;
                     case "pcUpdate":
                         softwareVersion = res["data"]["version"].ToString();
@@ -518,9 +525,9 @@ namespace RennoDor
                         downloadPic = res["data"]["image"].ToString();
                         msgInfo = "[" + Language.dicLanguage["msg_flag_create_picture"] + "]:" + Language.dicLanguage["msg_content_picture_url"] + downloadPic;
                         InvokeShowAndLog(msgInfo, Color.Black);
-                        DownloadImage(downloadPic);
-                        reply["code"] = 0;
-                        reply["msg"] = "图片下载完成";
+                        downloaded = DownloadImage(downloadPic);
+                        reply["code"] = downloaded ? 0 : 1;
+                        reply["msg"] = downloaded ? "图片下载完成" : "图片下载失败";
                         reply["works_id"] = res["data"]["works_id"].ToString();
                         SendMsg("download", reply);
                         break;
@@ -528,9 +535,9 @@ namespace RennoDor
                         downloadPic = res["data"]["image"].ToString();
                         msgInfo = "[" + Language.dicLanguage["msg_flag_create_picture"] + "]:" + Language.dicLanguage["msg_content_picture_url"] + downloadPic;
                         InvokeShowAndLog(msgInfo, Color.Black);
-                        DownloadImage(downloadPic);
-                        reply["code"] = 0;
-                        reply["msg"] = Language.dicLanguage["msg_content_download_success"];
+                        downloaded = DownloadImage(downloadPic);
+                        reply["code"] = downloaded ? 0 : 1;
+                        reply["msg"] = downloaded ? Language.dicLanguage["msg_content_download_success"] : "图片下载失败";
                         reply["works_id"] = res["data"]["works_id"].ToString();
                         SendMsg("repeatCreate", reply);
                         break;
@@ -691,6 +698,7 @@ namespace RennoDor
                                     }
                                     else if (usedApplets == 8)
                                     {
+                                        globalCustomizeSizeId = res["data"]["customize_size_id"].ToString();
                                         if (res["data"]["customize_size_id"].ToString() != "0")
                                         {
                                             printParam["X_LEFT"] = "0";
@@ -949,7 +957,7 @@ namespace RennoDor
                 printParam["WIDTH"] = globalPrintHeight;
                 printParam["HEIGHT"] = globalPrintWidth;
             }
-            else if (globalUsedApplets == 6 || globalUsedApplets == 8)
+            else if (globalUsedApplets == 6 || (globalUsedApplets == 8 && globalCustomizeSizeId != "0"))
             {
                 printParam["X_LEFT"] = "0";
                 printParam["Y_TOP"] = "0";
@@ -1169,7 +1177,7 @@ namespace RennoDor
                     string tmpPath = RennoDorForm.imageDir + "tmp_" + imageName;
                     CommonDownloadImage(imageUrl, filePath, tmpPath);
                 }
-                return true;
+                return File.Exists(filePath);
             }
             catch (Exception ex)
             {
@@ -1207,7 +1215,7 @@ namespace RennoDor
                 string msgId = GetMsgId();
                 data["msg_id"] = msgId;
                 string message = BuildMessage(eventType, data);
-                RennoDorForm.messages[msgId] = message;
+                lock (RennoDorForm.messages) RennoDorForm.messages[msgId] = message;
                 try
                 {
                     webSocket.Send(message);
@@ -1297,9 +1305,9 @@ namespace RennoDor
                 if (result["code"] == "1")
                 {
                     data = ConvertToJObject(result);
-                    if (lastError != result.ToString())
+                    if (lastError != data.ToString())
                     {
-                        lastError = result.ToString();
+                        lastError = data.ToString();
                         SendMsg("error", data);
                         if (RennoDorForm.configs["error"] != "1")
                         {
@@ -1693,7 +1701,7 @@ namespace RennoDor
                 attempts++;
                 try
                 {
-                    webClient.OpenRead(url);
+                    webClient.OpenRead(url).Close();
                     FileInfo fileInfo = null;
                     if (File.Exists(tmpPath))
                     {
@@ -1734,6 +1742,7 @@ namespace RennoDor
             {
                 if (messages.Count() > 0)
                 {
+                    lock (messages)
                     foreach (KeyValuePair<string, string> message in messages)
                     {
                         string[] keyParts = message.Key.ToString().Split("_".ToCharArray());
@@ -3264,7 +3273,7 @@ namespace RennoDor
                 StartService();
             }
             RennoDorForm.logFileStream = new FileStream(RennoDorForm.logFile, FileMode.Append);
-            RennoDorForm.logStreamWriter = new StreamWriter(RennoDorForm.logFileStream);
+            RennoDorForm.logStreamWriter = new StreamWriter(RennoDorForm.logFileStream) { AutoFlush = true };
             MessageList.Columns.Add(Language.dicLanguage["listview_log_time"], 130, HorizontalAlignment.Center);
             MessageList.Columns.Add(Language.dicLanguage["listview_log_info"]);
             ImageList listViewImageList = new ImageList();
@@ -3294,7 +3303,7 @@ namespace RennoDor
 
         private void timerClearHead_Tick(object sender, EventArgs e)
         {
-            if (CommonPrinter.CheckStatus(GetTaskId(), RennoDorForm.configs["mainboard"])["INFO2"].ToString() != "6")
+            if (CommonPrinter.CheckStatus(GetTaskId(), RennoDorForm.configs["mainboard"]).TryGetValue("INFO2", out string headState) && headState != "6")
             {
                 timerClearHead.Stop();
                 JObject data = new JObject();

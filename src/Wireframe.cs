@@ -95,6 +95,7 @@ namespace RennoDor
                         }
                     }
                 }
+                myPen.Dispose();
                 // At 254 dpi one pixel is a tenth of a millimetre, so printers honouring the
                 // resolution reproduce the grid at the service's physical size.
                 pic.SetResolution(254, 254);
@@ -114,15 +115,16 @@ namespace RennoDor
         }
 
         /// <summary>
-        /// Decodes through a stream closed at the end of the using block, so the file is not locked
-        /// while the form shows or reprints it.
+        /// Decodes a copy through a stream closed at the end of the using block, so the file is not
+        /// locked while the form shows or reprints it.
         /// </summary>
         private Image LoadImage(string path)
         {
             Image image;
             using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+            using (Image decoded = Image.FromStream(fs))
             {
-                image = Image.FromStream(fs);
+                image = new Bitmap(decoded);
             }
             return image;
         }
@@ -210,6 +212,11 @@ namespace RennoDor
             if (restr_one != "")
             {
                 JObject res_one = JObject.Parse(restr_one);
+                // A works id the service does not know comes back with a non-zero code and no canvas.
+                if (res_one["code"].ToString() != "0")
+                {
+                    return;
+                }
                 string imgPathSave = CreateImage(res_one);
                 loadImg = LoadImage(imgPath);
                 i = AdjustSize(800, 800, loadImg.Width, loadImg.Height);
@@ -270,9 +277,9 @@ namespace RennoDor
         {
             ChangeSubmitButton(false);
             Dictionary<string, string> result = CommonPrinter.CheckStatus(GetTaskId(), RennoDorForm.configs["mainboard"]);
-            // Printing starts only when the status query succeeds and INFO2 is "0"; otherwise the
-            // button stays disabled.
-            if (!result.ContainsKey("SERVER_ERROR") && result["INFO2"].ToString() == "0")
+            // Printing starts only when a grid is loaded, the status query succeeds and INFO2 is "0";
+            // otherwise the button comes back for another try.
+            if (loadImg != null && !result.ContainsKey("SERVER_ERROR") && result["INFO2"].ToString() == "0")
             {
                 Dictionary<string, string> printData = new Dictionary<string, string>();
                 printData["IMG_URL"] = imagePath.Replace("/", "\\");
@@ -293,6 +300,10 @@ namespace RennoDor
                     // If submission throws, the button is re-enabled so the user can try again.
                     ChangeSubmitButton(true);
                 }
+            }
+            else
+            {
+                ChangeSubmitButton(true);
             }
         }
 

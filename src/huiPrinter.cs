@@ -102,6 +102,10 @@ namespace RennoDor
             
             Dictionary<string, string> r = new Dictionary<string, string>();
             Dictionary<string, string> rq = GetResponse(param);
+            if (rq.ContainsKey("SERVER_ERROR"))
+            {
+                return rq;
+            }
 
             string deviceStatus = rq["device_code"];
             if (deviceStatus == "1")
@@ -171,6 +175,10 @@ namespace RennoDor
             }
             Dictionary<string, string> r = new Dictionary<string, string>();
             Dictionary<string, string> rq = GetResponse(param);
+            if (rq.ContainsKey("SERVER_ERROR"))
+            {
+                return rq;
+            }
 
             r["ERR_CODE"] = rq["code"];     // 0: OK
             r["DESC"] = rq["message"];

@@ -51,6 +51,7 @@ class Backend:
                                "x_start": 2, "y_start": 3, "row_num": 2, "col_num": 3, "row_space": 1, "col_space": 0.5}}
         self.requests = []
         self.pcinit_down = False
+        self.pcinit_code = 0
 
     def configure(self, data):
         for key, value in data.items():
@@ -129,5 +130,5 @@ class BackendHandler(BaseHTTPRequestHandler):
                 # The licence server: this stand-in always refuses.
                 return self.reply({"code": 1, "msg": "该机器码未授权", "data": []})
             if path == "/api/machine/pcInit" and not backend.pcinit_down:
-                return self.reply({"code": 0, "msg": "ok", "data": backend.pcinit})
+                return self.reply({"code": backend.pcinit_code, "msg": "ok", "data": backend.pcinit})
         self.send_error(404)

@@ -51,6 +51,8 @@ namespace RennoDor.Tests
             Assert.Equal("507", Terminal.Queue(form).Items[0].SubItems[1].Text);
             Assert.True(Priv.Get<System.Windows.Forms.ImageList>(form, "imageList").Images.ContainsKey("507"));
             Assert.True(File.Exists("C:/printer/images/later.png"));
+            StandIns.Push("updateQueue", "");
+            Assert.True(UI.Pump(() => Terminal.Queue(form).Items.Count == 0));
 
             string error = null;
             UI.WhenShown<Error>(dialog => { error = UI.Texts(dialog); dialog.Close(); });

@@ -89,6 +89,17 @@ namespace RennoDor.Tests
         }
 
         [Fact]
+        public void Print_Applets8_EveryCopyKeepsTheFirstCopysPlacement()
+        {
+            RennoDorForm form = Terminal.Start();
+            Terminal.Select(form, 0);
+            Priv.Set(typeof(RennoDorForm), "copies", 2);
+            StandIns.Push("print", Print("501", "http://img.printshop.example/works/works_9001.png", new { used_applets = 8 }));
+            Assert.True(UI.Pump(() => StandIns.Jobs().Count == 2, 30000));
+            Assert.All(StandIns.Jobs(), job => Assert.Null((string)job["x_left"]));
+        }
+
+        [Fact]
         public void Print_PrinterBusyCleaningOrOnAnotherTask_RetriesOrReportsAndGivesTheButtonBack()
         {
             RennoDorForm form = Terminal.Start();

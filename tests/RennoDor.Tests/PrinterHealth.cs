@@ -25,6 +25,9 @@ namespace RennoDor.Tests
             Assert.Equal(Color.Red, Light(form));
             Assert.Equal("1", new IniFile("data/config.ini").readIni("TASKINFO", "error"));
             Assert.Contains("缺墨", (string)StandIns.Sent("error", 1).Single()["data"]["msg"]);
+            StandIns.Post("printer", new { errors = new[] { new[] { "1002", "卡纸" } } });
+            Priv.Call(form, "CheckPrinterTimerTick", null, null);
+            Assert.Contains("卡纸", (string)StandIns.Sent("error", 2)[1]["data"]["msg"]);
 
             StandIns.Post("printer", new { errors = new string[0][] });
             Priv.Call(form, "CheckPrinterTimerTick", null, null);
@@ -103,6 +106,10 @@ namespace RennoDor.Tests
             StandIns.Post("printer", new { state = "3" });
             Assert.Equal("3", CommonPrinter.CheckStatus("t", "2")["INFO2"]);
             Assert.Equal("1", HuiPrinter.CheckPrint(new Dictionary<string, string> { { "print_code", "2" }, { "print_msg", "" } })["code"]);
+
+            StandIns.Post("printer", new { down = true });
+            Assert.True(CommonPrinter.CheckStatus("t", "2").ContainsKey("SERVER_ERROR"));
+            Assert.True(CommonPrinter.Print("t", new Dictionary<string, string>(), "2").ContainsKey("SERVER_ERROR"));
         }
     }
 }

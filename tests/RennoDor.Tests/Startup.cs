@@ -34,6 +34,11 @@ namespace RennoDor.Tests
             Assert.Equal(Env.MachineCode, (string)pcInit["form"]["id"]);
             Assert.Equal("ws://ws.printshop.example", Priv.Get<string>(typeof(RennoDorForm), "websocketHost"));
             Assert.Equal("http://img.printshop.example/qr/partner_qr.png", Priv.Get<string>(form, "partnerMinCode"));
+
+            // A refusal such as a passing server error is tried again by timerInitial.
+            StandIns.Post("backend", new { pcinit_code = 1 });
+            Priv.Call(form, "InitailizeSystem");
+            Assert.True(Priv.Get<Timer>(form, "timerInitial").Enabled);
         }
     }
 }

@@ -15,6 +15,8 @@ namespace RennoDor.Tests
         public void Wireframe_DrawsTheGridPrintsItPollsAndClosesOnSuccess_ThenReusesTheGrid()
         {
             RennoDorForm form = Terminal.Start();
+            // No works id yet: nothing opens, and the next click still does.
+            Priv.Click(form, "btnWireframe");
             Priv.Get<TextBox>(form, "textBoxWorksId").Text = "1001";
             Priv.Get<TextBox>(form, "textBoxCustomizeSize").Text = "7";
             string success = null;
@@ -42,12 +44,34 @@ namespace RennoDor.Tests
                 Assert.Equal(new[] { white, black, white, black, white }, new[] { 60, 70, 120, 180, 290 }.Select(x => grid.GetPixel(x, 60).ToArgb()));
             }
 
+            // A busy printer, or no grid for a works id that the canvas service does not know, gives the button back.
             Priv.Get<TextBox>(form, "textBoxWorksId").Text = "4040";
-            UI.WhenShown<Wireframe>(dialog => { preview = dialog.pictureBox1.Image != null; Priv.Click(dialog, "buttonCancel"); });
+            StandIns.Post("printer", new { state = "3" });
+            bool retry = false;
+            UI.WhenShown<Wireframe>(dialog =>
+            {
+                preview = dialog.pictureBox1.Image != null;
+                Priv.Click(dialog, "buttonSure");
+                retry = Priv.Get<Button>(dialog, "buttonSure").Enabled;
+                Priv.Click(dialog, "buttonCancel");
+            });
             preview = false;
             Priv.Click(form, "btnWireframe");
-            Assert.True(preview);
+            Assert.True(preview && retry);
             Assert.Equal(1, CanvasRequests());
+
+            StandIns.Post("printer", new { state = (string)null });
+            Priv.Get<TextBox>(form, "textBoxCustomizeSize").Text = "8";
+            UI.WhenShown<Wireframe>(dialog =>
+            {
+                Priv.Click(dialog, "buttonSure");
+                retry = dialog.pictureBox1.Image == null && Priv.Get<Button>(dialog, "buttonSure").Enabled;
+                Priv.Click(dialog, "buttonCancel");
+            });
+            retry = false;
+            Priv.Click(form, "btnWireframe");
+            Assert.True(retry);
+            Assert.Single(StandIns.Jobs());
         }
 
         [Fact]
