@@ -78,7 +78,7 @@ namespace RennoDor   {
 			cs.Close();
 			byte[] buffer = ms.ToArray();
 			ms.Close();
-			return System.Text.Encoding.Unicode.GetString(buffer); ;
+			return Convert.ToBase64String(buffer); ;
 		}
 
 		/// <summary>
@@ -91,7 +91,7 @@ namespace RennoDor   {
 			byte[] bykey = System.Text.Encoding.ASCII.GetBytes(strDESKey);
 			byte[] byIV = System.Text.Encoding.ASCII.GetBytes(strDESIV);
 
-			byte[] byEnc = System.Text.Encoding.Unicode.GetBytes(strCipher);
+			byte[] byEnc = Convert.FromBase64String(strCipher);
 
 			DESCryptoServiceProvider des = new DESCryptoServiceProvider();
 			MemoryStream ms = new MemoryStream(byEnc);

@@ -98,8 +98,8 @@ namespace RennoDor
                         File.WriteAllText(machineFile, DESHelper.EncryptDES(this.TextBoxMachineCode.Text, "CHANGEME"));
 
                         RennoDorForm mainForm = new RennoDorForm();
-                        mainForm.ShowDialog();
                         this.Hide();
+                        mainForm.ShowDialog();
                         this.Dispose();
                     }
                     else

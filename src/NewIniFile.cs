@@ -16,7 +16,7 @@ namespace RennoDor
         private static byte[] getBytes(string s, string encodingName)
         {
             if (s != null)
-                return System.Text.Encoding.GetEncoding(encodingName).GetBytes(s);
+                return System.Text.Encoding.GetEncoding(encodingName).GetBytes(s + "\0");
             else
                 return null;
         }

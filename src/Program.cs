@@ -27,17 +27,25 @@ namespace RennoDor
             {
                 //复制可执行程序
                 string dest = Application.StartupPath + "\\AutoUpdater.exe";
-                using (var client = new WebClient())
+                try
                 {
-                    client.DownloadFile(updaterDownload, dest);
-                    client.DownloadFile(languageDownload + "zh-cn.xml", Application.StartupPath + "\\languages\\zh-cn.xml");
-                    client.DownloadFile(languageDownload + "zh-tw.xml", Application.StartupPath + "\\languages\\zh-tw.xml");
-                    client.DownloadFile(languageDownload + "en-us.xml", Application.StartupPath + "\\languages\\en-us.xml");
-                    if (!Directory.Exists("data/"))
+                    using (var client = new WebClient())
                     {
-                        Directory.CreateDirectory("data/");
+                        client.DownloadFile(updaterDownload, dest);
+                        Directory.CreateDirectory(Application.StartupPath + "\\languages");
+                        client.DownloadFile(languageDownload + "zh-cn.xml", Application.StartupPath + "\\languages\\zh-cn.xml");
+                        client.DownloadFile(languageDownload + "zh-tw.xml", Application.StartupPath + "\\languages\\zh-tw.xml");
+                        client.DownloadFile(languageDownload + "en-us.xml", Application.StartupPath + "\\languages\\en-us.xml");
+                        if (!Directory.Exists("data/"))
+                        {
+                            Directory.CreateDirectory("data/");
+                        }
+                        File.WriteAllText("data/AutoUpdater20221227.lock", "1");
                     }
-                    File.WriteAllText("data/AutoUpdater20221227.lock", "1");
+                }
+                catch
+                {
+                    // 下载失败时不写锁文件，下次启动再试
                 }
             }
             if (checkUpdateLoad())
@@ -74,7 +82,7 @@ namespace RennoDor
             {
                 if (process.Id != current.Id)
                 {
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         return process;
                     }

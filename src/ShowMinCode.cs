@@ -48,6 +48,7 @@ namespace RennoDor
                 e.ClipRectangle.Y,
                 e.ClipRectangle.X + e.ClipRectangle.Width - 1,
                 e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
+            penBlack.Dispose();
         }
 
         private void ShowMinCode_Load(object sender, EventArgs e)
@@ -56,15 +57,19 @@ namespace RennoDor
             if (minCode != "" && minCode != "null")
             {
                 string filename = getUrlFileName(minCode);
-                this.DownloadImage(minCode, filename);
-                pictureBox1.Image = Image.FromFile(codePath + filename);
+                if (this.DownloadImage(minCode, filename))
+                {
+                    pictureBox1.Image = Image.FromFile(codePath + filename);
+                }
             }
 
             if (partnerMinCode != "" && partnerMinCode != "null")
             {
                 string filename = getUrlFileName(partnerMinCode);
-                this.DownloadImage(partnerMinCode, filename);
-                pictureBox2.Image = Image.FromFile(codePath + filename);
+                if (this.DownloadImage(partnerMinCode, filename))
+                {
+                    pictureBox2.Image = Image.FromFile(codePath + filename);
+                }
             }
         }
 
@@ -76,6 +81,7 @@ namespace RennoDor
                 e.ClipRectangle.Y,
                 e.ClipRectangle.X + e.ClipRectangle.Width - 1,
                 e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
+            penBlack.Dispose();
         }
 
         public string getUrlFileName(string imageUrl)

@@ -78,6 +78,7 @@ namespace RennoDor
                 XmlDocument xml = new XmlDocument();
                 xml.XmlResolver = null;
                 xml.Load(stream);
+                stream.Close();
 
                 XmlNode node = xml.SelectSingleNode("Update");
                 foreach (XmlNode soft in node)

@@ -37,5 +37,12 @@ namespace RennoDor.Tests
                 Priv.Get<Label>(login, "labelMessage").Text = "";
             }
         }
+
+        [Fact]
+        public void DESEncrypt_GivesTextThatDESDecryptTurnsBack()
+        {
+            var des = new DESHelper();
+            Assert.Equal("hello", des.DESDecrypt(des.DESEncrypt("hello", "CHANGEME", "CHANGEME"), "CHANGEME", "CHANGEME"));
+        }
     }
 }

@@ -15,6 +15,7 @@ namespace RennoDor.Tests
         public void FirstStart_DownloadsUpdaterAndLanguagePacks_WritesTheLock_ThenOpensLogin()
         {
             string dir = Exe.Folder(withLock: false);
+            Directory.Delete(Path.Combine(dir, "languages"));
             var process = Exe.Run(dir);
             try
             {

@@ -99,6 +99,12 @@ namespace RennoDor.Tests
             Priv.Call(form, "LabelMachineCode_Click", null, null);
             Assert.True(images);
             Assert.True(File.Exists("C:/printer/machine_qr.png") && File.Exists("C:/printer/partner_qr.png"));
+
+            Priv.Set(form, "partnerMinCode", "http://img.printshop.example/qr/missing.gif");
+            UI.WhenShown<ShowMinCode>(dialog => { images = dialog.pictureBox1.Image != null && dialog.pictureBox2.Image == null; Priv.Click(dialog, "buttonCancel"); });
+            images = false;
+            Priv.Call(form, "LabelMachineCode_Click", null, null);
+            Assert.True(images);
         }
 
         [Fact]
