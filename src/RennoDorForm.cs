@@ -1855,19 +1855,19 @@ namespace RennoDor
             }
         }
 
-        private void ToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void ToolStripMenuItemShowWindow_Click(object sender, EventArgs e)
         {
             base.Show();
             base.WindowState = FormWindowState.Normal;
             Activate();
         }
 
-        private void ToolStripMenuItem2_Click(object sender, EventArgs e)
+        private void ToolStripMenuItemHideWindow_Click(object sender, EventArgs e)
         {
             Hide();
         }
 
-        private void ToolStripMenuItem3_Click(object sender, EventArgs e)
+        private void ToolStripMenuItemExit_Click(object sender, EventArgs e)
         {
             notifyIcon1.Visible = false;
             Close();
@@ -2759,7 +2759,7 @@ namespace RennoDor
             }
         }
 
-        private void toolStripMenuItem4_Click(object sender, EventArgs e)
+        private void toolStripMenuItemCancelSingle_Click(object sender, EventArgs e)
         {
             ClearSelectedItem();
         }
@@ -2780,7 +2780,7 @@ namespace RennoDor
             selectQueueIndex = -1;
         }
 
-        private void ToolStripMenuItem5_Click(object sender, EventArgs e)
+        private void ToolStripMenuItemCancelAll_Click(object sender, EventArgs e)
         {
             ClearAllItems();
         }
@@ -3517,15 +3517,15 @@ namespace RennoDor
             ToolStripMenuItemShowWindow.Name = "ToolStripMenuItemShowWindow";
             ToolStripMenuItemShowWindow.Size = new Size(124, 22);
             ToolStripMenuItemShowWindow.Text = "显示窗口";
-            ToolStripMenuItemShowWindow.Click += ToolStripMenuItem1_Click;
+            ToolStripMenuItemShowWindow.Click += ToolStripMenuItemShowWindow_Click;
             ToolStripMenuItemHideWindow.Name = "ToolStripMenuItemHideWindow";
             ToolStripMenuItemHideWindow.Size = new Size(124, 22);
             ToolStripMenuItemHideWindow.Text = "隐藏窗口";
-            ToolStripMenuItemHideWindow.Click += ToolStripMenuItem2_Click;
+            ToolStripMenuItemHideWindow.Click += ToolStripMenuItemHideWindow_Click;
             ToolStripMenuItemExit.Name = "ToolStripMenuItemExit";
             ToolStripMenuItemExit.Size = new Size(124, 22);
             ToolStripMenuItemExit.Text = "退出";
-            ToolStripMenuItemExit.Click += ToolStripMenuItem3_Click;
+            ToolStripMenuItemExit.Click += ToolStripMenuItemExit_Click;
             MessageList.BackColor = Color.White;
             MessageList.BorderStyle = BorderStyle.FixedSingle;
             MessageList.ContextMenuStrip = contextMenuStripCleanLog;
@@ -3649,14 +3649,14 @@ namespace RennoDor
             toolStripMenuItemCancelSingle.Size = new Size(222, 44);
             toolStripMenuItemCancelSingle.Text = "取消该作品打印任务";
             toolStripMenuItemCancelSingle.TextDirection = ToolStripTextDirection.Horizontal;
-            toolStripMenuItemCancelSingle.Click += toolStripMenuItem4_Click;
+            toolStripMenuItemCancelSingle.Click += toolStripMenuItemCancelSingle_Click;
             ToolStripMenuItemCancelAll.Font = new Font("Microsoft YaHei UI", 12f, FontStyle.Regular, GraphicsUnit.Point, 134);
             ToolStripMenuItemCancelAll.Margin = new Padding(0, 10, 0, 10);
             ToolStripMenuItemCancelAll.Name = "ToolStripMenuItemCancelAll";
             ToolStripMenuItemCancelAll.Padding = new Padding(0, 10, 0, 10);
             ToolStripMenuItemCancelAll.Size = new Size(222, 44);
             ToolStripMenuItemCancelAll.Text = "取消全部打印任务";
-            ToolStripMenuItemCancelAll.Click += ToolStripMenuItem5_Click;
+            ToolStripMenuItemCancelAll.Click += ToolStripMenuItemCancelAll_Click;
             LabelShowStatus.AutoSize = true;
             LabelShowStatus.BackColor = Color.White;
             LabelShowStatus.Font = new Font("微软雅黑", 18f, FontStyle.Regular, GraphicsUnit.Point, 134);

@@ -121,7 +121,7 @@ namespace RennoDor
             this.Text = "线框图打印";
             this.TitleColor = System.Drawing.Color.White;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Wireframe_FormClosing);
-            this.Load += new System.EventHandler(this.SurePrint_Load);
+            this.Load += new System.EventHandler(this.Wireframe_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
         }

@@ -75,7 +75,7 @@ namespace RennoDor
             System.Drawing.Pen myPen;
             myPen = new System.Drawing.Pen(Color.Black, 5f);
 
-            // This name must match the path built in SurePrint_Load, because that method loads
+            // This name must match the path built in Wireframe_Load, because that method loads
             // from its own path rather than from the returned one.
             string img_path = imageDir + "wireframe_" + customizeSizeId.ToString() + ".tif";
 
@@ -189,7 +189,7 @@ namespace RennoDor
         protected string taskId = "";
 
         //加载画布尺寸和图片信息
-        private void SurePrint_Load(object sender, EventArgs e)
+        private void Wireframe_Load(object sender, EventArgs e)
         {
             BindLanguage();
             string imgPath = imageDir + "wireframe_" + customizeSizeId.ToString() + ".tif";
