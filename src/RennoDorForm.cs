@@ -66,13 +66,13 @@ namespace RennoDor
 
         private static StreamWriter logStreamWriter;
 
-        private Dictionary<string, string> httpRessult = new Dictionary<string, string>();
+        private Dictionary<string, string> httpResult = new Dictionary<string, string>();
 
         public static Dictionary<string, string> configs = new Dictionary<string, string>();
 
         private static Dictionary<string, string> messages = new Dictionary<string, string>();
 
-        private static Dictionary<string, string> seraialMsgs = new Dictionary<string, string>();
+        private static Dictionary<string, string> serialMsgs = new Dictionary<string, string>();
 
         private static string lastError = "";
 
@@ -153,7 +153,7 @@ namespace RennoDor
         private ImageList imageList = new ImageList();
 
         private IContainer components;
-        private Timer WebsockectStatus;
+        private Timer WebsocketStatus;
 
         private Timer PingTimer;
 
@@ -419,7 +419,7 @@ namespace RennoDor
             }
         }
 
-        private void WebsockectConnect()
+        private void WebsocketConnect()
         {
             string mainMacAddress = GetMainMacAddress();
             try
@@ -438,8 +438,8 @@ namespace RennoDor
 
         private void StartService()
         {
-            WebsockectConnect();
-            WebsockectStatus.Start();
+            WebsocketConnect();
+            WebsocketStatus.Start();
             PingTimer.Start();
             SelfCheckTimer.Start();
             CheckPrinterTimer.Start();
@@ -453,7 +453,7 @@ namespace RennoDor
             {
                 ["machine_id"] = machineId
             };
-            SendMsg("recoveryPrint", obj, widthId: true);
+            SendMsg("recoveryPrint", obj, withId: true);
         }
 
         private void onClose(object sender, EventArgs e)
@@ -466,7 +466,7 @@ namespace RennoDor
             string msgKey = "200";
             serialParam["MSG"] = msgKey;
             string data = HttpHelper.ParseToString(serialParam);
-            RennoDorForm.seraialMsgs[msgKey] = data;
+            RennoDorForm.serialMsgs[msgKey] = data;
             try
             {
                 serialPort1.WriteLine(data);
@@ -553,7 +553,7 @@ namespace RennoDor
                                 InvokeWriteLog(msgInfo, Color.Black);
                                 reply["type"] = "0";
                                 reply["code"] = "0";
-                                SendMsg("prePrint", reply, widthId: true);
+                                SendMsg("prePrint", reply, withId: true);
                             }
                             catch (Exception ex2)
                             {
@@ -760,7 +760,7 @@ namespace RennoDor
                                                 reply["order_id"] = res["data"]["order_id"].ToString();
                                                 reply["works_id"] = res["data"]["works_id"].ToString();
                                                 reply["order_queue_id"] = res["data"]["order_queue_id"].ToString();
-                                                SendMsg("printing", reply, widthId: true);
+                                                SendMsg("printing", reply, withId: true);
                                                 configs["task_id"] = taskId;
                                                 configs["order_id"] = res["data"]["order_id"].ToString();
                                                 configs["works_id"] = res["data"]["works_id"].ToString();
@@ -1074,13 +1074,13 @@ namespace RennoDor
             }
         }
 
-        private void WebsockectStatusTick(object sender, EventArgs e)
+        private void WebsocketStatusTick(object sender, EventArgs e)
         {
             try
             {
                 if (webSocket.State.ToString() == "Closed")
                 {
-                    WebsockectConnect();
+                    WebsocketConnect();
                 }
             }
             catch (Exception ex)
@@ -1208,9 +1208,9 @@ namespace RennoDor
             }
         }
 
-        private void SendMsg(string eventType, JObject data, bool widthId)
+        private void SendMsg(string eventType, JObject data, bool withId)
         {
-            if (widthId)
+            if (withId)
             {
                 string msgId = GetMsgId();
                 data["msg_id"] = msgId;
@@ -1277,7 +1277,7 @@ namespace RennoDor
         private void TakingMaterial()
         {
             LabelShowStatus.Text = "";
-            SendMsg("takingMaterial", BuildStatusParam("等待取料..."), widthId: true);
+            SendMsg("takingMaterial", BuildStatusParam("等待取料..."), withId: true);
             string msgInfo = "[出料成功]:订单 " + RennoDorForm.configs["order_id"];
             ShowAndLog(msgInfo, Color.Black);
         }
@@ -1390,7 +1390,7 @@ namespace RennoDor
                         JObject data = new JObject();
                         data["order_queue_id"] = RennoDorForm.configs["order_queue_id"];
                         data["printed_copies"] = printedCopies;
-                        SendMsg("partFinish", data, widthId: true);
+                        SendMsg("partFinish", data, withId: true);
                     }
                     else
                     {
@@ -1402,7 +1402,7 @@ namespace RennoDor
                 }
                 else if (status["code"] == "2")
                 {
-                    SendMsg("cancel", BuildStatusParam(status["msg"], status["code"]), widthId: true);
+                    SendMsg("cancel", BuildStatusParam(status["msg"], status["code"]), withId: true);
                     ClearPrintData(RennoDorForm.configs["order_queue_id"]);
                     string msgInfo = "[" + Language.dicLanguage["msg_flag_cancel_print"] + "]:" + Language.dicLanguage["msg_content_cancel_print"] + RennoDorForm.configs["order_id"];
                     ShowAndLog(msgInfo, Color.Red);
@@ -1416,7 +1416,7 @@ namespace RennoDor
         private void InputGoods()
         {
             LabelShowStatus.Text = "";
-            SendMsg("inputGoods", BuildStatusParam("等待入货..."), widthId: true);
+            SendMsg("inputGoods", BuildStatusParam("等待入货..."), withId: true);
             string msgInfo = "[完成取料]:订单 " + RennoDorForm.configs["order_id"];
             ShowAndLog(msgInfo, Color.Black);
         }
@@ -1453,7 +1453,7 @@ namespace RennoDor
             {
                 data = BuildStatusParam(Language.dicLanguage["msg_flag_finish_place"]);
             }
-            SendMsg("inputedGoods", data, widthId: true);
+            SendMsg("inputedGoods", data, withId: true);
             string msgInfo = Language.dicLanguage["msg_flag_finish_place"];
             ShowAndLog(msgInfo, Color.Black);
         }
@@ -1496,7 +1496,7 @@ namespace RennoDor
         private void FinishPrint()
         {
             LabelShowStatus.Text = "";
-            SendMsg("finish", BuildStatusParam("打印完成"), widthId: true);
+            SendMsg("finish", BuildStatusParam("打印完成"), withId: true);
             selectQueueIndex = -1;
             InitializeOrderData();
             pictureBox1.Image = null;
@@ -1543,7 +1543,7 @@ namespace RennoDor
         private void TakedGoods()
         {
             LabelShowStatus.Text = "空闲";
-            SendMsg("takedGoods", BuildStatusParam("取货完成"), widthId: true);
+            SendMsg("takedGoods", BuildStatusParam("取货完成"), withId: true);
             string msgInfo = "[取货完成]:订单号  " + RennoDorForm.configs["order_id"];
             ShowAndLog(msgInfo, Color.Black);
             InitializeOrderData();
@@ -2608,11 +2608,11 @@ namespace RennoDor
         {
             try
             {
-                if (RennoDorForm.seraialMsgs.ContainsKey("200"))
+                if (RennoDorForm.serialMsgs.ContainsKey("200"))
                 {
                     Invoke(new EventHandler(delegate
                     {
-                        serialPort1.WriteLine(RennoDorForm.seraialMsgs["200"]);
+                        serialPort1.WriteLine(RennoDorForm.serialMsgs["200"]);
                     }));
                 }
                 LoopSendTimer.Stop();
@@ -2696,7 +2696,7 @@ namespace RennoDor
                         case "03":
                             if (command.ContainsKey("MSG"))
                             {
-                                RennoDorForm.seraialMsgs.Remove(command["MSG"]);
+                                RennoDorForm.serialMsgs.Remove(command["MSG"]);
                             }
                             break;
                         case "04":
@@ -2743,7 +2743,7 @@ namespace RennoDor
                 data["order_id"] = orderQueueTable.Rows[selectQueueIndex]["order_id"].ToString();
                 data["order_queue_id"] = queueId;
                 data["works_id"] = orderQueueTable.Rows[selectQueueIndex]["works_id"].ToString();
-                SendMsg("cancelQueue", data, widthId: true);
+                SendMsg("cancelQueue", data, withId: true);
                 listViewQueueList.Items.RemoveAt(selectQueueIndex);
                 ClearPrintData(queueId);
                 if (queueId == RennoDorForm.configs["order_queue_id"])
@@ -2772,7 +2772,7 @@ namespace RennoDor
             data["order_id"] = RennoDorForm.configs["order_id"];
             data["order_queue_id"] = RennoDorForm.configs["order_queue_id"];
             data["works_id"] = RennoDorForm.configs["works_id"];
-            SendMsg("cancelQueue", data, widthId: true);
+            SendMsg("cancelQueue", data, withId: true);
             listViewQueueList.Items.Clear();
             ClearAllPrintData();
             pictureBox1.Image = null;
@@ -2925,7 +2925,7 @@ namespace RennoDor
                     data["type"] = "0";
                     data["code"] = "0";
                     data["msg"] = "";
-                    SendMsg("prePrint", data, widthId: true);
+                    SendMsg("prePrint", data, withId: true);
                     InvokeShowAndLog("重发打印指令", Color.Orange);
                     RennoDorForm.busyTimes++;
                 }
@@ -2957,7 +2957,7 @@ namespace RennoDor
                     data["type"] = "0";
                     data["code"] = "0";
                     data["msg"] = "";
-                    SendMsg("prePrint", data, widthId: true);
+                    SendMsg("prePrint", data, withId: true);
                     InvokeShowAndLog("重发打印指令", Color.Orange);
                     RennoDorForm.cleanTimes++;
                 }
@@ -3310,7 +3310,7 @@ namespace RennoDor
                 data["machine_id"] = RennoDorForm.machineId;
                 data["code"] = "0";
                 data["status"] = "0";
-                SendMsg("clearHead", data, widthId: true);
+                SendMsg("clearHead", data, withId: true);
                 ChangeClearHeadButton(enable: true);
                 string msgInfo = "[喷头清洗]:清洗完成";
                 InvokeShowAndLog(msgInfo, Color.Green);
@@ -3416,7 +3416,7 @@ namespace RennoDor
         {
             components = new Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(RennoDorForm));
-            WebsockectStatus = new Timer(components);
+            WebsocketStatus = new Timer(components);
             PingTimer = new Timer(components);
             TakingMaterialTimer = new Timer(components);
             InputGoodsTimer = new Timer(components);
@@ -3481,8 +3481,8 @@ namespace RennoDor
             ((ISupportInitialize)pictureBox1).BeginInit();
             panelEdition.SuspendLayout();
             SuspendLayout();
-            WebsockectStatus.Interval = 5000;
-            WebsockectStatus.Tick += WebsockectStatusTick;
+            WebsocketStatus.Interval = 5000;
+            WebsocketStatus.Tick += WebsocketStatusTick;
             PingTimer.Interval = 10000;
             PingTimer.Tick += PingTimerTick;
             TakingMaterialTimer.Interval = 1000;

@@ -31,7 +31,7 @@ namespace RennoDor.Tests
 
             StandIns.Post("ws/drop", new { });
             Assert.True(UI.Pump(() => Priv.Get<SkinButton>(form, "skinButtonServerStatus").BaseColor == Color.Red));
-            Priv.Call(form, "WebsockectStatusTick", null, null);
+            Priv.Call(form, "WebsocketStatusTick", null, null);
             Assert.True(UI.Pump(() => StandIns.Sent("recoveryPrint").Count == 2));
             Assert.Equal(Color.Green, Priv.Get<SkinButton>(form, "skinButtonServerStatus").BaseColor);
         }

@@ -179,7 +179,7 @@ namespace RennoDor.Tests
             // What timerInitial_Tick then does.
             Priv.Call(form, "StartService");
             // Resend, ping and reconnect would add to the tests' counts: tests tick them by hand.
-            foreach (string timer in new[] { "ReSendTimer", "PingTimer", "WebsockectStatus" }) Priv.Get<System.Windows.Forms.Timer>(form, timer).Stop();
+            foreach (string timer in new[] { "ReSendTimer", "PingTimer", "WebsocketStatus" }) Priv.Get<System.Windows.Forms.Timer>(form, timer).Stop();
             Priv.Call(form, "BindLanguage");
             Assert.True(UI.Pump(() => Queue(form).Items.Count > 0 && StandIns.Sent("recoveryPrint").Any() && Unacknowledged() == 0));
             return form;
