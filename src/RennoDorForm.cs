@@ -272,7 +272,7 @@ namespace RennoDor
         public RennoDorForm()
         {
             ServicePointManager.DefaultConnectionLimit = 512;
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, (RemoteCertificateValidationCallback)((object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors errors) => errors == SslPolicyErrors.None));
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, errors) => errors == SslPolicyErrors.None;
             RennoDorForm.softVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             InitializeComponent();
         }
@@ -877,7 +877,7 @@ namespace RennoDor
                     case "updateQueue":
                         Invoke(new EventHandler(delegate
                         {
-                            if (!(res["data"].ToString() == "") && !(res["data"].ToString() == "[]"))
+                            if (res["data"].ToString() != "" && res["data"].ToString() != "[]")
                             {
                                 ShowQueueList((JArray)res["data"]);
                             }
@@ -946,7 +946,6 @@ namespace RennoDor
 
         private void MultiPrint()
         {
-            new JObject();
             string msgInfo = "";
             msgInfo = Language.dicLanguage["msg_content_multi_print"].Replace("{N}", (printedCopies + 1).ToString());
             InvokeShowAndLog(msgInfo, Color.Black);
@@ -1371,7 +1370,7 @@ namespace RennoDor
 
         private void StatusCheck()
         {
-            if (!(RennoDorForm.configs["task_id"] != "0"))
+            if (RennoDorForm.configs["task_id"] == "0")
             {
                 return;
             }
@@ -1783,20 +1782,17 @@ namespace RennoDor
                     string fullName = "";
                     InitializeDirectory("runtime/old" + timeStamp + "/");
                     DirectoryInfo directoryInfo = new DirectoryInfo(currentDirectory);
-                    FileInfo[] files = directoryInfo.GetFiles();
-                    FileInfo[] fileList = files;
+                    FileInfo[] fileList = directoryInfo.GetFiles();
                     foreach (FileInfo fileInfo in fileList)
                     {
                         fullName = fileInfo.FullName;
                         File.Move(fullName, Environment.CurrentDirectory + "/runtime/old" + timeStamp + "/" + fileInfo.Name);
                     }
-                    DirectoryInfo directoryInfo2 = new DirectoryInfo(extractPath);
-                    FileInfo[] files2 = directoryInfo2.GetFiles();
-                    fileList = files2;
-                    foreach (FileInfo fileInfo2 in fileList)
+                    fileList = new DirectoryInfo(extractPath).GetFiles();
+                    foreach (FileInfo fileInfo in fileList)
                     {
-                        fullName = fileInfo2.FullName;
-                        File.Copy(fullName, currentDirectory + fileInfo2.Name, overwrite: true);
+                        fullName = fileInfo.FullName;
+                        File.Copy(fullName, currentDirectory + fileInfo.Name, overwrite: true);
                     }
                     JObject data = new JObject();
                     data["id"] = RennoDorForm.machineId;
@@ -1842,7 +1838,7 @@ namespace RennoDor
             {
                 File.Delete(RennoDorForm.machineFile);
                 notifyIcon1.Visible = false;
-                global::System.Environment.Exit(0);
+                Environment.Exit(0);
             }
         }
 
@@ -1899,7 +1895,6 @@ namespace RennoDor
                 image = Image.FromStream(fileStream);
             }
             Color transparent = Color.FromArgb(byte.MaxValue, byte.MaxValue, 247);
-            _ = image.Width;
             using (Bitmap bitmap2 = new Bitmap(image.Width, image.Height))
             {
                 Bitmap bitmap3 = new Bitmap(fileName);
@@ -2003,7 +1998,6 @@ namespace RennoDor
             {
                 image = Image.FromStream(fileStream);
             }
-            _ = image.Width;
             using (Bitmap image2 = new Bitmap(image.Width, image.Height))
             {
                 using (Graphics graphics = Graphics.FromImage(image2))
@@ -2449,7 +2443,7 @@ namespace RennoDor
                         description = "";
                     }
                     mac = item["MacAddress"].ToString();
-                    if (!(mac != ""))
+                    if (mac == "")
                     {
                         continue;
                     }
@@ -2490,8 +2484,7 @@ namespace RennoDor
                 string otherMac = "";
                 string description = "";
                 string mac = "";
-                System.Net.NetworkInformation.NetworkInterface[] interfaces = allNetworkInterfaces;
-                foreach (System.Net.NetworkInformation.NetworkInterface networkInterface in interfaces)
+                foreach (System.Net.NetworkInformation.NetworkInterface networkInterface in allNetworkInterfaces)
                 {
                     try
                     {
@@ -2680,7 +2673,7 @@ namespace RennoDor
                             break;
                         case "02":
                             {
-                                if (!(lastInk != command["INK"]))
+                                if (lastInk == command["INK"])
                                 {
                                     continue;
                                 }
@@ -2852,7 +2845,7 @@ namespace RennoDor
         private void buttonSubmitPrint_Click(object sender, EventArgs e)
         {
             ChangeSubmitButton(enable: false);
-            if (!(RennoDorForm.configs["order_queue_id"] == "0"))
+            if (RennoDorForm.configs["order_queue_id"] != "0")
             {
                 InputedGoods();
                 sendingPrint = 1;
@@ -3237,7 +3230,6 @@ namespace RennoDor
 
         private void pictureBox1_Paint(object sender, PaintEventArgs e)
         {
-            PictureBox pictureBox = (PictureBox)sender;
             Pen pen = new Pen(Color.FromArgb(40, 40, 40));
             e.Graphics.DrawRectangle(pen, e.ClipRectangle.X, e.ClipRectangle.Y, e.ClipRectangle.X + e.ClipRectangle.Width - 1, e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
         }

@@ -42,7 +42,6 @@ namespace RennoDor
 
         private void pictureBox1_Paint(object sender, PaintEventArgs e)
         {
-            PictureBox pb = (PictureBox)sender;
             Pen penBlack = new Pen(Color.FromArgb(40, 40, 40));
             e.Graphics.DrawRectangle(penBlack, e.ClipRectangle.X,
                 e.ClipRectangle.Y,
@@ -75,7 +74,6 @@ namespace RennoDor
 
         private void pictureBox2_Paint(object sender, PaintEventArgs e)
         {
-            PictureBox pb = (PictureBox)sender;
             Pen penBlack = new Pen(Color.FromArgb(40, 40, 40));
             e.Graphics.DrawRectangle(penBlack, e.ClipRectangle.X,
                 e.ClipRectangle.Y,

@@ -144,9 +144,7 @@ namespace RennoDor
             param["task"] = "query";
             param["mode"] = "print";
 
-            Dictionary<string, string> rq = GetResponse(param);
-
-            return rq;
+            return GetResponse(param);
         }
 
         public static Dictionary<string, string> Print(string taskId, Dictionary<string, string> data)
