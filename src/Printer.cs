@@ -154,24 +154,24 @@ namespace RennoDor
             {
                 if (data["INFO1"] != "0")
                 {
-                    string[] info21 = null;
-                    string[] info22 = null;
+                    string[] codes = null;
+                    string[] messages = null;
                     if (data["INFO1"].StartsWith(","))
                     {
-                        info21 = data["INFO1"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
-                        info22 = data["INFO2"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        codes = data["INFO1"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        messages = data["INFO2"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
                     }
                     else
                     {
-                        info21 = data["INFO1"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
-                        info22 = data["INFO2"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        codes = data["INFO1"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        messages = data["INFO2"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
                     }
-                    for (int i = 0; i < info21.Length; i++)
+                    for (int i = 0; i < codes.Length; i++)
                     {
                         try
                         {
                             result["code"] = "1";
-                            msgHistory[info21[i]] = info22[i];
+                            msgHistory[codes[i]] = messages[i];
                         }
                         catch
                         {
@@ -182,28 +182,28 @@ namespace RennoDor
 
                 if (data["INFO3"] != "0")
                 {
-                    string[] info21 = null;
-                    string[] info22 = null;
+                    string[] codes = null;
+                    string[] messages = null;
                     if (data["INFO3"].StartsWith(","))
                     {
-                        info21 = data["INFO3"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
-                        info22 = data["INFO4"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        codes = data["INFO3"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        messages = data["INFO4"].TrimStart(",".ToCharArray()).TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
                     }
                     else
                     {
-                        info21 = data["INFO3"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
-                        info22 = data["INFO4"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        codes = data["INFO3"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                        messages = data["INFO4"].TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
                     }
                     string[] pass = new string[] { "3002", "3004", "3006" };
-                    for (int i = 0; i < info21.Length; i++)
+                    for (int i = 0; i < codes.Length; i++)
                     {
-                        if (Array.IndexOf(pass, info21[i]) == -1)
+                        if (Array.IndexOf(pass, codes[i]) == -1)
                         {
                             result["code"] = "1";
 
                             try
                             {
-                                msgHistory[info21[i]] = info22[i];
+                                msgHistory[codes[i]] = messages[i];
                             }
                             catch
                             {

@@ -555,13 +555,13 @@ namespace RennoDor
                                 reply["code"] = "0";
                                 SendMsg("prePrint", reply, withId: true);
                             }
-                            catch (Exception ex2)
+                            catch (Exception ex)
                             {
                                 Invoke(new EventHandler(delegate
                                 {
                                     ChangeSubmitButton(enable: true);
                                 }));
-                                msgInfo = "[终端异常]:预备打印故障：" + ex2.Message;
+                                msgInfo = "[终端异常]:预备打印故障：" + ex.Message;
                                 InvokeShowAndLog(msgInfo, Color.Black);
                             }
                             break;
@@ -808,9 +808,9 @@ namespace RennoDor
                                         }
                                         break;
                                     }
-                                    catch (Exception ex3)
+                                    catch (Exception ex)
                                     {
-                                        if (ex3.Message != "")
+                                        if (ex.Message != "")
                                         {
                                             JObject exceptionData = new JObject();
                                             exceptionData["type"] = "machineError";
@@ -1055,9 +1055,9 @@ namespace RennoDor
                     InvokeShowAndLog(msgInfo, Color.Red);
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                if (ex2.Message != "")
+                if (ex.Message != "")
                 {
                     JObject exceptionData = new JObject();
                     exceptionData["type"] = "machineError";
@@ -1809,9 +1809,9 @@ namespace RennoDor
                     Restart();
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                RennoDorForm.error = ex2.Message;
+                RennoDorForm.error = ex.Message;
             }
         }
 
@@ -1895,13 +1895,13 @@ namespace RennoDor
                 image = Image.FromStream(fileStream);
             }
             Color transparent = Color.FromArgb(byte.MaxValue, byte.MaxValue, 247);
-            using (Bitmap bitmap2 = new Bitmap(image.Width, image.Height))
+            using (Bitmap canvas = new Bitmap(image.Width, image.Height))
             {
-                Bitmap bitmap3 = new Bitmap(fileName);
-                BitmapWrapper bitmapWrapper = new BitmapWrapper(bitmap3);
-                for (int y = 0; y < bitmap3.Height; y++)
+                Bitmap source = new Bitmap(fileName);
+                BitmapWrapper bitmapWrapper = new BitmapWrapper(source);
+                for (int y = 0; y < source.Height; y++)
                 {
-                    for (int x = 0; x < bitmap3.Width; x++)
+                    for (int x = 0; x < source.Width; x++)
                     {
                         Point p = new Point(x, y);
                         if (bitmapWrapper.GetPixel(p) == Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue))
@@ -1911,12 +1911,12 @@ namespace RennoDor
                     }
                 }
                 bitmapWrapper.UnWrapper();
-                using (Graphics graphics = Graphics.FromImage(bitmap2))
+                using (Graphics graphics = Graphics.FromImage(canvas))
                 {
                     graphics.Clear(Color.White);
-                    graphics.DrawImageUnscaled(bitmap3, 0, 0);
+                    graphics.DrawImageUnscaled(source, 0, 0);
                 }
-                bitmap2.SetResolution(dpi, dpi);
+                canvas.SetResolution(dpi, dpi);
                 EncoderParameters encoderParams = new EncoderParameters(4)
                 {
                     Param = 
@@ -1928,7 +1928,7 @@ namespace RennoDor
                     }
                 };
                 ImageCodecInfo encoderInfo = GetEncoderInfo("image/tiff");
-                bitmap2.Save(RennoDorForm.imageDir + tifFileName, encoderInfo, encoderParams);
+                canvas.Save(RennoDorForm.imageDir + tifFileName, encoderInfo, encoderParams);
             }
         }
 
@@ -1956,23 +1956,23 @@ namespace RennoDor
             int height = image.Height;
             int x = (width - renderCoveWidth) / 2;
             int y = (height - renderCoveHeight) / 2;
-            int width2 = 60;
-            int height2 = 60;
-            Bitmap image2 = new Bitmap(renderCoveWidth, renderCoveHeight);
-            using (Graphics graphics = Graphics.FromImage(image2))
+            int topCornerRadius = 60;
+            int bottomCornerRadius = 60;
+            Bitmap cover = new Bitmap(renderCoveWidth, renderCoveHeight);
+            using (Graphics graphics = Graphics.FromImage(cover))
             {
                 graphics.DrawImageUnscaled(image, -x, -y);
             }
-            image = ImageCuter.CreateRoundedCorner(image2, width2, ImageCuter.Position.TopLeft);
-            image = ImageCuter.CreateRoundedCorner(image, width2, ImageCuter.Position.TopRight);
-            image = ImageCuter.CreateRoundedCorner(image, height2, ImageCuter.Position.BottomLeft);
-            image = ImageCuter.CreateRoundedCorner(image, height2, ImageCuter.Position.BottomRight);
+            image = ImageCuter.CreateRoundedCorner(cover, topCornerRadius, ImageCuter.Position.TopLeft);
+            image = ImageCuter.CreateRoundedCorner(image, topCornerRadius, ImageCuter.Position.TopRight);
+            image = ImageCuter.CreateRoundedCorner(image, bottomCornerRadius, ImageCuter.Position.BottomLeft);
+            image = ImageCuter.CreateRoundedCorner(image, bottomCornerRadius, ImageCuter.Position.BottomRight);
             using (Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb))
             {
-                using (Graphics graphics2 = Graphics.FromImage(bitmap))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    graphics2.Clear(Color.White);
-                    graphics2.DrawImageUnscaled(image, renderLeft, renderTop);
+                    graphics.Clear(Color.White);
+                    graphics.DrawImageUnscaled(image, renderLeft, renderTop);
                 }
                 bitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 bitmap.SetResolution(dpi, dpi);
@@ -1998,14 +1998,14 @@ namespace RennoDor
             {
                 image = Image.FromStream(fileStream);
             }
-            using (Bitmap image2 = new Bitmap(image.Width, image.Height))
+            using (Bitmap canvas = new Bitmap(image.Width, image.Height))
             {
-                using (Graphics graphics = Graphics.FromImage(image2))
+                using (Graphics graphics = Graphics.FromImage(canvas))
                 {
                     graphics.Clear(Color.White);
                     graphics.DrawImageUnscaled(image, 0, 0);
                 }
-                image2.SetResolution(dpi, dpi);
+                canvas.SetResolution(dpi, dpi);
                 EncoderParameters encoderParams = new EncoderParameters(4)
                 {
                     Param = 
@@ -2017,7 +2017,7 @@ namespace RennoDor
                     }
                 };
                 ImageCodecInfo encoderInfo = GetEncoderInfo("image/tiff");
-                image2.Save(imageDir + tifFileName, encoderInfo, encoderParams);
+                canvas.Save(imageDir + tifFileName, encoderInfo, encoderParams);
             }
         }
 
@@ -2064,11 +2064,11 @@ namespace RennoDor
             using (Bitmap bitmap = new Bitmap(img, img.Width, img.Height))
             {
                 bitmap.SetResolution(72f, 72f);
-                using (Bitmap bitmap2 = new Bitmap(back, back.Width, back.Height))
+                using (Bitmap backBitmap = new Bitmap(back, back.Width, back.Height))
                 {
-                    bitmap2.SetResolution(72f, 72f);
+                    backBitmap.SetResolution(72f, 72f);
                     img = bitmap;
-                    back = bitmap2;
+                    back = backBitmap;
                     using (Graphics graphics = Graphics.FromImage(img))
                     {
                         graphics.DrawImageUnscaled(back, 0, 0);
@@ -2078,28 +2078,28 @@ namespace RennoDor
             }
         }
 
-        private Image MergeImage2(Image img, Image back)
+        private Image GetMergedImage(Image img, Image back)
         {
             Bitmap bitmap = new Bitmap(img, img.Width, img.Height);
             bitmap.SetResolution(72f, 72f);
-            Bitmap bitmap2 = new Bitmap(back, back.Width, back.Height);
-            bitmap2.SetResolution(72f, 72f);
+            Bitmap backBitmap = new Bitmap(back, back.Width, back.Height);
+            backBitmap.SetResolution(72f, 72f);
             img = bitmap;
-            back = bitmap2;
+            back = backBitmap;
             Graphics graphics = Graphics.FromImage(img);
             graphics.DrawImageUnscaled(back, 0, 0);
             graphics.Dispose();
             return img;
         }
 
-        private void composeImage2(string composeFile, Image img, Image back)
+        private void composeImage(string composeFile, Image img, Image back)
         {
             Bitmap bitmap = new Bitmap(img, img.Width, img.Height);
             bitmap.SetResolution(72f, 72f);
-            Bitmap bitmap2 = new Bitmap(back, back.Width, back.Height);
-            bitmap2.SetResolution(72f, 72f);
+            Bitmap backBitmap = new Bitmap(back, back.Width, back.Height);
+            backBitmap.SetResolution(72f, 72f);
             img = bitmap;
-            back = bitmap2;
+            back = backBitmap;
             Graphics graphics = Graphics.FromImage(img);
             graphics.DrawImageUnscaled(back, 0, 0);
             graphics.Dispose();
@@ -2287,37 +2287,37 @@ namespace RennoDor
             }
             imageList.ImageSize = new Size(80, 80);
             listViewQueueList.SmallImageList = imageList;
-            foreach (JObject item2 in data)
+            foreach (JObject item in data)
             {
                 ListViewItem listViewItem = new ListViewItem();
                 listViewItem.SubItems.Clear();
-                if (item2["status"].ToString() == "1")
+                if (item["status"].ToString() == "1")
                 {
                     listViewItem.SubItems[0].ForeColor = Color.Green;
                 }
-                listViewItem.SubItems.Add(item2["id"].ToString());
+                listViewItem.SubItems.Add(item["id"].ToString());
                 if (globalUsedApplets == 8)
                 {
-                    if (item2["customize_size_id"].ToString() == "0")
+                    if (item["customize_size_id"].ToString() == "0")
                     {
-                        listViewItem.SubItems.Add(item2["goods_name"].ToString() + "-" + item2["goods_specs"].ToString());
+                        listViewItem.SubItems.Add(item["goods_name"].ToString() + "-" + item["goods_specs"].ToString());
                     }
                     else
                     {
-                        listViewItem.SubItems.Add(item2["print_width"].ToString() + " X " + item2["print_height"].ToString() + "(mm)");
+                        listViewItem.SubItems.Add(item["print_width"].ToString() + " X " + item["print_height"].ToString() + "(mm)");
                     }
                 }
                 else
                 {
-                    listViewItem.SubItems.Add(item2["print_width"].ToString() + " X " + item2["print_height"].ToString() + "(mm)");
+                    listViewItem.SubItems.Add(item["print_width"].ToString() + " X " + item["print_height"].ToString() + "(mm)");
                 }
-                listViewItem.SubItems.Add(item2["copies"].ToString());
-                listViewItem.SubItems.Add(item2["printed_copies"].ToString());
-                string formatDateTime = GetFormatDateTime(item2["create_time"].ToString());
+                listViewItem.SubItems.Add(item["copies"].ToString());
+                listViewItem.SubItems.Add(item["printed_copies"].ToString());
+                string formatDateTime = GetFormatDateTime(item["create_time"].ToString());
                 listViewItem.SubItems.Add(formatDateTime);
-                listViewItem.ImageKey = item2["id"].ToString();
+                listViewItem.ImageKey = item["id"].ToString();
                 listViewQueueList.Items.Add(listViewItem);
-                if (item2["id"].ToString() == selectedQueueId)
+                if (item["id"].ToString() == selectedQueueId)
                 {
                     selectedIndex = count;
                 }
@@ -2820,9 +2820,9 @@ namespace RennoDor
                 {
                     result = true;
                     selectQueueIndex = index;
-                    Image imageFromUrl = GetImageFromUrl(imgs[index].ToString());
-                    Image imageFromUrl2 = GetImageFromUrl(backs[index].ToString());
-                    MergeImage(imageFromUrl, imageFromUrl2);
+                    Image image = GetImageFromUrl(imgs[index].ToString());
+                    Image back = GetImageFromUrl(backs[index].ToString());
+                    MergeImage(image, back);
                 }
                 index++;
             }
